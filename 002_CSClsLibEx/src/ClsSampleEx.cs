@@ -176,7 +176,8 @@ namespace CSClsLibEx
 
         private void ClsSampleEx_eventStep(Object sender, StepEventArgs e)
         {
-            if(this.progressDlg != null)
+            // A count of 0 or below has no scale; the worker ends at once without progress.
+            if((this.progressDlg != null) && (this.maxCount > 0))
             {
                 // Maps step to 0 to 100. For example, maxCount 20 and count 9 gives 100 * 10 / 20
                 // = 50.
@@ -248,6 +249,10 @@ namespace CSClsLibEx
 
                     step++;
                 }
+            }
+            catch(Exception e)
+            {
+                // Swallowed: an exception leaving this thread would end the caller's process.
             }
             finally
             {
