@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using CSClsLib;
 using Xunit;
 
@@ -45,6 +47,19 @@ namespace CSClsLib.Tests
             Assert.Equal(0, events);
 
             Assert.Throws<FormatException>(() => clsSample.RunWork(new object[] { "Hi", "ten" }));
+        }
+
+        [Theory]
+        [InlineData(typeof(ClsSample))]
+        [InlineData(typeof(CSClsLibEx.ClsSampleEx))]
+        public void EachSourceInterfaceMethodNamesAnEvent(Type type)
+        {
+            // COM binds a client's sink method to the event of the same name, case included.
+            ComSourceInterfacesAttribute source = (ComSourceInterfacesAttribute)Attribute.GetCustomAttribute(type, typeof(ComSourceInterfacesAttribute));
+            foreach (MethodInfo method in type.Assembly.GetType(source.Value).GetMethods())
+            {
+                Assert.NotNull(type.GetEvent(method.Name));
+            }
         }
     }
 }

@@ -53,11 +53,12 @@ namespace CSClsLibEx
     public delegate void EventStep(Object sender, StepEventArgs e);
 
     /// <summary>
-    /// IDispatch source interface that COM clients implement to receive EventStep.
+    /// IDispatch source interface that COM clients implement to receive eventStep; the method
+    /// name must match the event name in ClsSampleEx.
     /// </summary>
     [ComVisible(true), Guid("C76AE6CD-2F96-4DB7-BB0C-A37392AC8176"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface StepEvent
     {
-        void EventStep(Object sender, StepEventArgs args);
+        void eventStep(Object sender, StepEventArgs args);
     }
 }

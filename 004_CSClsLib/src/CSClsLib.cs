@@ -68,7 +68,7 @@ namespace CSClsLib
         /// <summary>
         /// The method name must match the event name in ClsSample so COM clients receive eventStep.
         /// </summary>
-        void EventStep(object sender, StepEventArgs args);
+        void eventStep(object sender, StepEventArgs args);
     }
 
 }
