@@ -159,9 +159,9 @@ namespace CSClsLibEx
 
             this.threadInfo.thread.Start(this.threadInfo);
 
-            // Waits until the thread is running, so Application.Run does not begin before the
-            // worker exists.
-            while(this.threadInfo.thread.IsAlive == false)
+            // Waits until the thread has started (it may have ended already), so Application.Run
+            // does not begin before the worker exists.
+            while((this.threadInfo.thread != null) && (this.threadInfo.thread.ThreadState == ThreadState.Unstarted))
             {
                 Thread.Sleep(0);
             }

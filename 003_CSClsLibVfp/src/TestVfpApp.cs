@@ -24,9 +24,9 @@ namespace CSClsLibVfp
             threadCompleted = new EventHandler(ThreadCompleted);
 
             threadInfo.thread.Start(threadInfo);
-            // RunWork returns only once the worker is running. Sleep(0) yields the time slice
-            // without a fixed delay.
-            while (!threadInfo.thread.IsAlive)
+            // RunWork returns only once the worker has started; it may have ended already. Sleep(0)
+            // yields the time slice without a fixed delay.
+            while (threadInfo.thread != null && threadInfo.thread.ThreadState == ThreadState.Unstarted)
             {
                 Thread.Sleep(0);
             }
