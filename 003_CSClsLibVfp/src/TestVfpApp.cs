@@ -52,19 +52,19 @@ namespace CSClsLibVfp
 
     public class ThreadInfo
     {
-        private object[] b;
-        private Thread c;
+        private object[] _arg;
+        private Thread _thread;
         public object[] arg {
             get
             { 
-                return b; 
+                return _arg; 
             }
-            protected set { b = value; }
+            protected set { _arg = value; }
         }
 
         public Thread thread {
-            get { return c; }
-            set { c = value; }
+            get { return _thread; }
+            set { _thread = value; }
         }
 
         public ThreadInfo(object[] arg)
